@@ -1,0 +1,144 @@
+using System.Collections;
+using System.Text.RegularExpressions;
+using cssys;
+
+namespace SEnvironmentVariables;
+
+public class SEnvironmentVariables
+{
+    // PATH=%USERPROFILE%\.dotnet;%PATH%
+    // PATH=${USERPROFILE}\.dotnet;${PATH}
+    // PATH=$USERPROFILE\.dotnet;$PATH
+    private static Regex s_regex1 = new Regex(@"%([a-zA-Z0-9_]+)%");
+    private static Regex s_regex2 = new Regex(@"\$\{([a-zA-Z0-9_]+)\}");
+    private static Regex s_regex3 = new Regex(@"\$([a-zA-Z0-9_]+)");
+
+    /// <summary>
+    /// Uses the default comparer, so names differing only in case are separate entries.
+    /// </summary>
+    private Dictionary<string, string> _variables = new();
+
+    public SEnvironmentVariables(bool withoutInitializing = false)
+    {
+        if (!withoutInitializing)
+        {
+            SetEnvironmentVariables();
+        }
+    }
+
+    public SEnvironmentVariables(Dictionary<string, string> variables)
+    {
+        // Keeps the caller's dictionary itself, so later changes are shared both ways.
+        _variables = variables;
+    }
+
+    public Dictionary<string, string> Variables => _variables;
+
+    public string this[string name]
+    {
+        get
+        {
+            if (_variables.ContainsKey(name))
+            {
+                return _variables[name];
+            }
+
+            // Unknown names read as empty, matching how expansion treats them.
+            return string.Empty;
+        }
+        set { Set(name, value); }
+    }
+
+    public bool Contains(string name)
+    {
+        return _variables.ContainsKey(name);
+    }
+
+    public void Set(string name, string value)
+    {
+        if (_variables.ContainsKey(name))
+        {
+            // A null or empty value deletes the name instead of storing it.
+            if (!string.IsNullOrEmpty(value))
+            {
+                _variables[name] = value;
+            }
+            else
+            {
+                _variables.Remove(name);
+
+                if (Environment.GetEnvironmentVariables(EnvironmentVariableTarget.Machine).Contains(name) ||
+                    Environment.GetEnvironmentVariables(EnvironmentVariableTarget.Process).Contains(name))
+                {
+                    // Removing a name also set at machine or process level reloads the whole
+                    // table, so the lower-precedence value returns and every other edit is
+                    // discarded.
+                    SetEnvironmentVariables();
+                }
+            }
+        }
+        else
+        {
+            if (!string.IsNullOrEmpty(value))
+            {
+                _variables.Add(name, value);
+            }
+        }
+    }
+
+    public string ExpandVariables(string input)
+    {
+        var replacedInput = input;
+        replacedInput = replacedInput.ReplaceAllRegex(s_regex1, Converter);
+        // Runs after the %NAME% pass, so values inserted there are expanded again if they contain
+        // ${NAME} or $NAME.
+        replacedInput = replacedInput.ReplaceAllRegex(s_regex2, Converter);
+        // Must follow the ${NAME} pass; "$" followed by "{" never matches here, so braced forms
+        // are left to that pass.
+        replacedInput = replacedInput.ReplaceAllRegex(s_regex3, Converter);
+        return replacedInput.ToSlash();
+    }
+
+    private string Converter(string[] group)
+    {
+        var name = group[1];
+        if (_variables.ContainsKey(name))
+        {
+            return _variables[name];
+        }
+
+        return string.Empty;
+    }
+
+    private void SetEnvironmentVariables()
+    {
+        _variables.Clear();
+
+        foreach (DictionaryEntry entry in Environment.GetEnvironmentVariables(EnvironmentVariableTarget.Machine))
+        {
+            _variables.Add((string)entry.Key, (string)entry.Value);
+        }
+
+        foreach (DictionaryEntry entry in Environment.GetEnvironmentVariables(EnvironmentVariableTarget.Process))
+        {
+            // Machine values win over process values with the same name.
+            if (!_variables.ContainsKey((string)entry.Key))
+            {
+                _variables.Add((string)entry.Key, (string)entry.Value);
+            }
+        }
+
+        foreach (DictionaryEntry entry in Environment.GetEnvironmentVariables(EnvironmentVariableTarget.User))
+        {
+            if (!_variables.ContainsKey((string)entry.Key))
+            {
+                _variables.Add((string)entry.Key, (string)entry.Value);
+            }
+            else
+            {
+                // User values overwrite machine and process values of the same name.
+                _variables[(string)entry.Key] = (string)entry.Value;
+            }
+        }
+    }
+}
