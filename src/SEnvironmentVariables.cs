@@ -14,9 +14,9 @@ public class SEnvironmentVariables
     private static Regex s_regex3 = new Regex(@"\$([a-zA-Z0-9_]+)");
 
     /// <summary>
-    /// Uses the default comparer, so names differing only in case are separate entries.
+    /// Compares names as the platform does: without case on Windows, with case elsewhere.
     /// </summary>
-    private Dictionary<string, string> _variables = new();
+    private Dictionary<string, string> _variables = new(OperatingSystem.IsWindows() ? StringComparer.OrdinalIgnoreCase : StringComparer.Ordinal);
 
     public SEnvironmentVariables(bool withoutInitializing = false)
     {
@@ -67,13 +67,15 @@ public class SEnvironmentVariables
             {
                 _variables.Remove(name);
 
-                if (Environment.GetEnvironmentVariables(EnvironmentVariableTarget.Machine).Contains(name) ||
-                    Environment.GetEnvironmentVariables(EnvironmentVariableTarget.Process).Contains(name))
+                if (Environment.GetEnvironmentVariable(name, EnvironmentVariableTarget.Machine) != null ||
+                    Environment.GetEnvironmentVariable(name, EnvironmentVariableTarget.Process) != null)
                 {
-                    // Removing a name also set at machine or process level reloads the whole
-                    // table, so the lower-precedence value returns and every other edit is
-                    // discarded.
-                    SetEnvironmentVariables();
+                    // Removing a name also set at machine or process level reloads that name from
+                    // the environment, with the precedence of SetEnvironmentVariables, and keeps
+                    // every other edit.
+                    _variables[name] = Environment.GetEnvironmentVariable(name, EnvironmentVariableTarget.User) ??
+                                       Environment.GetEnvironmentVariable(name, EnvironmentVariableTarget.Machine) ??
+                                       Environment.GetEnvironmentVariable(name, EnvironmentVariableTarget.Process);
                 }
             }
         }

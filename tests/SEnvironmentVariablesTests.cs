@@ -61,15 +61,17 @@ public class SEnvironmentVariablesTests
     }
 
     [Fact]
-    public void DeletingANameTheProcessHoldsBringsItsValueBack()
+    public void DeletingANameTheProcessHoldsBringsItsValueBackAndKeepsOtherEdits()
     {
         Environment.SetEnvironmentVariable("SENV_TEST_RELOAD", "process");
         var variables = new SEnvironmentVariables();
         variables["SENV_TEST_RELOAD"] = "edited";
+        variables["SENV_TEST_OTHER"] = "kept";
 
         variables["SENV_TEST_RELOAD"] = string.Empty;
 
         Assert.Equal("process", variables["SENV_TEST_RELOAD"]);
+        Assert.Equal("kept", variables["SENV_TEST_OTHER"]);
     }
 
     [Fact]
