@@ -9,9 +9,9 @@ public class SEnvironmentVariables
     // PATH=%USERPROFILE%\.dotnet;%PATH%
     // PATH=${USERPROFILE}\.dotnet;${PATH}
     // PATH=$USERPROFILE\.dotnet;$PATH
-    private static Regex s_regex1 = new Regex(@"%([a-zA-Z0-9_]+)%");
-    private static Regex s_regex2 = new Regex(@"\$\{([a-zA-Z0-9_]+)\}");
-    private static Regex s_regex3 = new Regex(@"\$([a-zA-Z0-9_]+)");
+    private static Regex s_percentRegex = new Regex(@"%([a-zA-Z0-9_]+)%");
+    private static Regex s_bracedRegex = new Regex(@"\$\{([a-zA-Z0-9_]+)\}");
+    private static Regex s_dollarRegex = new Regex(@"\$([a-zA-Z0-9_]+)");
 
     /// <summary>
     /// Compares names as the platform does: without case on Windows, with case elsewhere.
@@ -91,13 +91,13 @@ public class SEnvironmentVariables
     public string ExpandVariables(string input)
     {
         var replacedInput = input;
-        replacedInput = replacedInput.ReplaceAllRegex(s_regex1, Converter);
+        replacedInput = replacedInput.ReplaceAllRegex(s_percentRegex, Converter);
         // Runs after the %NAME% pass, so values inserted there are expanded again if they contain
         // ${NAME} or $NAME.
-        replacedInput = replacedInput.ReplaceAllRegex(s_regex2, Converter);
+        replacedInput = replacedInput.ReplaceAllRegex(s_bracedRegex, Converter);
         // Must follow the ${NAME} pass; "$" followed by "{" never matches here, so braced forms
         // are left to that pass.
-        replacedInput = replacedInput.ReplaceAllRegex(s_regex3, Converter);
+        replacedInput = replacedInput.ReplaceAllRegex(s_dollarRegex, Converter);
         return replacedInput.ToSlash();
     }
 
