@@ -90,8 +90,7 @@ public class SEnvironmentVariables
 
     public string ExpandVariables(string input)
     {
-        var replacedInput = input;
-        replacedInput = replacedInput.ReplaceAllRegex(s_percentRegex, Converter);
+        var replacedInput = input.ReplaceAllRegex(s_percentRegex, Converter);
         // Runs after the %NAME% pass, so values inserted there are expanded again if they contain
         // ${NAME} or $NAME.
         replacedInput = replacedInput.ReplaceAllRegex(s_bracedRegex, Converter);
