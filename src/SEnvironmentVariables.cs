@@ -100,9 +100,9 @@ public class SEnvironmentVariables
         return replacedInput.ToSlash();
     }
 
-    private string Converter(string[] group)
+    private string Converter(string[] groups)
     {
-        var name = group[1];
+        var name = groups[1];
         if (_variables.ContainsKey(name))
         {
             return _variables[name];
